@@ -77,9 +77,11 @@ namespace LitJson
 
                 if (propertyValue == null)
                     jsonData[fieldName] = null;
-                else if (propertyType.IsArray || propertyType.Name == "IList" || propertyType.Name == "IList`1")
+                else if (propertyType.IsArray || propertyType.Name == "IList" || propertyType.Name == "IList`1"
+                    || propertyType.Name == "List`1")
                 {
-                    if (propertyType.IsArray)
+                    // Arrays of other types are written like lists, element by element.
+                    if (propertyType.IsArray && propertyType.GetElementType().Namespace == "System")
                     {
                         Array array = (Array)propertyValue;
                         foreach (var item in array)
@@ -90,14 +92,13 @@ namespace LitJson
                     else
                     {
                         IList list = (IList)propertyValue;
-                        // An empty list still writes one null element, so the key becomes a JSON
-                        // array rather than an empty node.
-                        if (list.Count == 0) jsonData[fieldName].Add(null); //强制将集合型转换成数组JSON
+                        // An empty list is still made a JSON array rather than an empty node.
+                        if (list.Count == 0) jsonData[fieldName].EnsureArray(); //强制将集合型转换成数组JSON
                         foreach (var item in list)
                         {
-                            // Only elements whose type is in the System namespace are added
-                            // directly; any other element is serialized as a nested object.
-                            if (item.GetType().Namespace == "System")
+                            // Only null and elements whose type is in the System namespace are
+                            // added directly; any other element is serialized as a nested object.
+                            if (item == null || item.GetType().Namespace == "System")
                                 jsonData[fieldName].Add(item);
                             else
                             {
@@ -128,9 +129,10 @@ namespace LitJson
 
                 if (fieldValue == null)
                     jsonData[fieldName] = null;
-                else if (fieldType.IsArray || fieldType.Name == "IList" || fieldType.Name == "IList`1")
+                else if (fieldType.IsArray || fieldType.Name == "IList" || fieldType.Name == "IList`1"
+                    || fieldType.Name == "List`1")
                 {
-                    if (fieldType.IsArray)
+                    if (fieldType.IsArray && fieldType.GetElementType().Namespace == "System")
                     {
                         Array array = (Array)fieldValue;
                         foreach (var item in array)
@@ -141,12 +143,11 @@ namespace LitJson
                     else
                     {
                         IList list = (IList)fieldValue;
-                        // Same rule as for properties: an empty list produces a one-element array
-                        // holding null.
-                        if (list.Count == 0) jsonData[fieldName].Add(null); //强制将集合型转换成数组JSON
+                        // Same rule as for properties: an empty list produces an empty array.
+                        if (list.Count == 0) jsonData[fieldName].EnsureArray(); //强制将集合型转换成数组JSON
                         foreach (var item in list)
                         {
-                            if (item.GetType().Namespace == "System")
+                            if (item == null || item.GetType().Namespace == "System")
                                 jsonData[fieldName].Add(item);
                             else
                             {
@@ -208,12 +209,12 @@ namespace LitJson
                             for (int i = 0; i < childJson.Count; i++)
                             {
                                 object obj = null;
-                                // Array elements are parsed as simple values; list elements are
-                                // built as nested objects.
-                                if (propertyType.IsArray)
+                                // Elements of System types are parsed as simple values, others
+                                // are built as nested objects.
+                                if (elementType.Namespace == "System")
                                     obj = ConvertToObject(elementType.Name, (childJson[i]));
                                 else
-                                    obj = ReflectionInstance(elementType, childJson[i]);
+                                    obj = childJson[i] == null ? null : ReflectionInstance(elementType, childJson[i]);
                                 array.SetValue(obj, i);
                             }
                             p.SetValue(instance, array, null);
@@ -246,7 +247,7 @@ namespace LitJson
                             object childInstance = ReflectionInstance(fieldType, childJson);
                             f.SetValue(instance, childInstance);
                         }
-                        else if (childJson.IsArray && fieldType.IsArray)
+                        else if (childJson.IsArray)
                         {
                             Type elementType = fieldType.GetElementType();
                             if (elementType == null)
@@ -265,10 +266,10 @@ namespace LitJson
                             for (int i = 0; i < childJson.Count; i++)
                             {
                                 object obj = null;
-                                if (fieldType.IsArray)
+                                if (elementType.Namespace == "System")
                                     obj = ConvertToObject(elementType.Name, childJson[i]);
                                 else
-                                    obj = ReflectionInstance(elementType, childJson[i]);
+                                    obj = childJson[i] == null ? null : ReflectionInstance(elementType, childJson[i]);
                                 array.SetValue(obj, i);
                             }
                             f.SetValue(instance, array);
