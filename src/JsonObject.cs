@@ -102,9 +102,9 @@ namespace LitJson
                                 jsonData[fieldName].Add(item);
                             else
                             {
-                                JsonData childJoson = new JsonData();
-                                SerializeInstance(item, childJoson);
-                                jsonData[fieldName].Add(childJoson);
+                                JsonData childJson = new JsonData();
+                                SerializeInstance(item, childJson);
+                                jsonData[fieldName].Add(childJson);
                             }
                         }
                     }
@@ -151,9 +151,9 @@ namespace LitJson
                                 jsonData[fieldName].Add(item);
                             else
                             {
-                                JsonData childJoson = new JsonData();
-                                SerializeInstance(item, childJoson);
-                                jsonData[fieldName].Add(childJoson);
+                                JsonData childJson = new JsonData();
+                                SerializeInstance(item, childJson);
+                                jsonData[fieldName].Add(childJson);
                             }
                         }
                     }
