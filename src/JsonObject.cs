@@ -121,7 +121,7 @@ namespace LitJson
             foreach (FieldInfo f in type.GetFields())
             {
                 // Unlike properties, field keys keep their original casing.
-                string fieldName = (f.Name);
+                string fieldName = f.Name;
                 object fieldValue = f.GetValue(obj);
                 Type fieldType = f.FieldType;
 
@@ -212,7 +212,7 @@ namespace LitJson
                                 // Elements of System types are parsed as simple values, others
                                 // are built as nested objects.
                                 if (elementType.Namespace == "System")
-                                    obj = ConvertToObject(elementType.Name, (childJson[i]));
+                                    obj = ConvertToObject(elementType.Name, childJson[i]);
                                 else
                                     obj = childJson[i] == null ? null : ReflectionInstance(elementType, childJson[i]);
                                 array.SetValue(obj, i);
